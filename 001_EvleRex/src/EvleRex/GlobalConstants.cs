@@ -1,0 +1,67 @@
+using System;
+
+namespace EvleRex
+{
+	public static class GlobalConstants 
+	{
+		public const string XMLOutputDirectory = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\XmlOutput\\";
+
+		public static RichPolyhedronFlat Sphere;
+
+		//Topography
+		public const string TopologyFilesUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\topographical data\\hgt output\\hgt files";
+		/// <summary>
+		/// File lengths used to tell the two elevation tile resolutions apart.
+		/// </summary>
+		public const long ThreeArcSecondFileSize = 2884802;
+		public const long OneArcSecondFileSize = 25934402;
+        /// <summary>
+        /// Threshold on the share of valid elevation points that decides whether a hex counts as
+        /// land.
+        /// </summary>
+        public const double LandHexThreshold = .5;
+
+        public const string ElevationUnits = "m";
+
+        public const int NumberOfTopologyPointsToInspect = 512;
+
+        /// <summary>
+        /// Match the AsciiData grid size and the wrap values used in IdaCoords.
+        /// </summary>
+        public const int MaxDataRows = 361;
+        public const int MaxDataCols = 721;
+
+		//Math
+		public const double PIx = 3.141592653589793;
+   		public const double EARTH_RADIUS = 6378.16; // Radius of the earth in KM;
+		
+		//Climate Data
+		public const string TemperatureDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\TEMPAVE_ASCII.txt";
+		/// <summary>
+		/// Temperature cells become degrees through (raw - 120) * 0.5.
+		/// </summary>
+		public const double TemperatureIdaMultiplier = .5;
+		public const int TemperatureIdaOffset = -120;
+		public const String TemperatureUnits = "C";
+
+		public const string SunshineFractionDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\SUNAVE_ASCII.txt";
+		public const double SunshineFractionIdaMultiplier = 1;
+		public const String SunshineFractionUnits = "%";
+
+		public const string BiomassDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\BIOMASS_ASCII.txt";
+		public const double BiomassIdaMultiplier = 20;
+        public const String BiomassUnits = " grams of dry matter / m2 / year";
+
+		public const string RainfallDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\RAINTOT_ASCII.txt";
+		public const double RainfallIdaMultiplier = 50;
+        public const String RainfallUnits = " mm annually";
+		
+		public const int ZeroIdaOffset = 0;
+
+		/// <summary>
+		/// Selects which read method is used on elevation files: 0 for the first, 1 for the second.
+		/// </summary>
+		public static int BinaryReadMethod = 1;//0 for first read, 1 for second read
+
+	}
+}
