@@ -8,7 +8,7 @@ namespace WorldModel.Engine.Common
         /// Clamps the value to the bounds and assumes minimum &lt;= maximum. For example, 12
         /// clamped to 0..10 gives 10.
         /// </summary>
-        public static float WithinRange(this float value, float minimum, float maximum)
+        public static float WithinRange(this float value, float minimum = 0, float maximum = 1)
         {
             return value < minimum ? minimum : value > maximum ? maximum : value;
         }

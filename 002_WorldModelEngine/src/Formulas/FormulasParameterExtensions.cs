@@ -10,7 +10,7 @@ namespace WorldModel.Engine.Formulas
     {
         private static Dictionary<string, FormulaParameter> FormulaParametersByName;
 
-        public static FormulaParameter GetFormulaParameterFromName(string name)
+        public static FormulaParameter GetFormulaParameterFromName(this string name)
         {
             // Built on first use; two threads arriving together may both build it, but each builds
             // the same contents. Every value except None must carry a name attribute or the lookup

@@ -137,8 +137,8 @@ namespace WorldModel.Engine.Models
 
 			// Builds the cell and identity aggregates from the loaded populations before the
 			// simulation is returned.
-			newSimulation.UpdateCellAggregates(recalculateAggregates: false);
-			newSimulation.UpdateIdentityAggregates(recalculateAggregates: false);
+			newSimulation.UpdateCellAggregates(dirtyOnly: false);
+			newSimulation.UpdateIdentityAggregates(dirtyOnly: false);
 
 			return newSimulation;
 		}

@@ -4,7 +4,7 @@ using WorldModel.Data;
 using WorldModel.Engine.Common;
 using WorldModel.Engine.Models;
 using WorldModel.Engine.Simulations;
-using WorldModel.Engine.Turns;
+using Vector3d = OpenGLTest3.Vector3d;
 using WorldModel.Graphics;
 using WorldModel.UI.Enums;
 using WorldModel.UI.Utilities;

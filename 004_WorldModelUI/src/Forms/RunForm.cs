@@ -394,7 +394,7 @@ namespace WorldModel.UI.Forms
                     // Maps the operator list by position: 0 "equals", 1 "is greater than", 2 "is
                     // less than". Reordering the designer items changes the meaning without any
                     // error.
-                    _sim.BreakpointConditionMetOperator = StopValueOperatorDropDown.SelectedIndex == 0 ? BreakpointOperator.Is : StopValueOperatorDropDown.SelectedIndex == 1 ? BreakpointOperator.MoreThan : BreakpointOperator.LessThan;
+                    _sim.BreakpointConditionMetOperator = StopValueOperatorDropDown.SelectedIndex == 0 ? BreakpointOperator.EqualTo : StopValueOperatorDropDown.SelectedIndex == 1 ? BreakpointOperator.GreaterThan : BreakpointOperator.LessThan;
                     _sim.BreakpointConditionMetValue = newValue;
                 }
             }
