@@ -6,6 +6,7 @@ using OpenGLTest3;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
+using Vector3d = OpenGLTest3.Vector3d;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -95,18 +96,12 @@ namespace WorldModel.Graphics
             int majorVersion = 0;
             int minorVersion = 0;
             int patch = 0;
-            // Expects a version string like "4.6.0 Vendor"; "3.3" with no second dot, or
-            // non-numeric parts, makes the parsing below throw.
-            int index1 = version.IndexOf( '.' );
-            int index2 = version.IndexOf( '.', version.IndexOf( '.' ) + 1 );
-            majorVersion = int.Parse( version.Substring( 0, index1 ) );
-            minorVersion = int.Parse( version.Substring( index1 + 1, index2 - ( index1 + 1 ) ) );
-            string remain = version.Substring( index2 + 1 );
-            if ( remain.IndexOf( ' ' ) > -1 )
-            {
-                remain = remain.Substring( 0, remain.IndexOf( ' ' ) );
-            }
-            patch = int.Parse( remain );
+            // A version string is "major.minor[.release] vendor-info", e.g. "4.6.0 Vendor" or
+            // "4.5 (Compatibility Profile) Mesa 22.3.6"; the release number is optional.
+            string[] versionNumbers = version.Split( ' ' )[ 0 ].Split( '.' );
+            majorVersion = int.Parse( versionNumbers[ 0 ] );
+            minorVersion = int.Parse( versionNumbers[ 1 ] );
+            patch = versionNumbers.Length > 2 ? int.Parse( versionNumbers[ 2 ] ) : 0;
 
             //validate
             var invalid = false;
@@ -378,7 +373,7 @@ namespace WorldModel.Graphics
             if ( Meshes.Any( x => x.HasPolygonIds ) && HasMouseCoordinates )
             {
                 // Lighting and a white clear are needed so every pixel holds exactly an id colour;
-                // white reads back as uint.MaxValue.
+                // white reads back as 0xFFFFFF.
                 GL.Disable( EnableCap.Lighting );
                 GL.ClearColor( 1, 1, 1, 1 );
                 GL.Clear( ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit );
@@ -404,12 +399,13 @@ namespace WorldModel.Graphics
                 Byte4 colors =
                     default( Byte4 );
                 // Window y grows downward and GL y grows upward, so the row is flipped; this is
-                // read before the visible clear wipes the id image.
-                GL.ReadPixels( LastMouseX, Height - LastMouseY, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, ref colors );
+                // read before the visible clear wipes the id image. Only RGB is read, since the
+                // framebuffer may have no alpha channel, so ids use the low three bytes and A stays 0.
+                GL.ReadPixels( LastMouseX, Height - LastMouseY, 1, 1, PixelFormat.Rgb, PixelType.UnsignedByte, ref colors );
                 uint id = colors.ToUInt32();
-                // uint.MaxValue, the background, casts to -1, so empty space reads as the same
-                // "none" value used for selection.
-                int polygonId = ( int )( id == uint.MaxValue ? uint.MaxValue : id );
+                // 0xFFFFFF, the background, becomes uint.MaxValue, which casts to -1, so empty space
+                // reads as the same "none" value used for selection.
+                int polygonId = ( int )( id == 0xFFFFFF ? uint.MaxValue : id );
                 if ( polygonId != MouseOverPolygonId )
                 {
                     MouseOverPolygonId = polygonId;
