@@ -31,7 +31,6 @@ namespace WorldModel.UI.Forms {
         public static void blah() {
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            GC.WaitForFullGCComplete();
             // Second pass frees objects whose finalizers just ran, so readings between steps
             // exclude leftover garbage.
             GC.Collect();
