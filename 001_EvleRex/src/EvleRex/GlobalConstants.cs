@@ -1,15 +1,16 @@
 using System;
+using System.Configuration;
 
 namespace EvleRex
 {
 	public static class GlobalConstants 
 	{
-		public const string XMLOutputDirectory = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\XmlOutput\\";
+		public static string XMLOutputDirectory = ConfigurationManager.AppSettings["XMLOutputDirectory"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\XmlOutput\\";
 
 		public static RichPolyhedronFlat Sphere;
 
 		//Topography
-		public const string TopologyFilesUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\topographical data\\hgt output\\hgt files";
+		public static string TopologyFilesUrl = ConfigurationManager.AppSettings["TopologyFilesUrl"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\topographical data\\hgt output\\hgt files";
 		/// <summary>
 		/// File lengths used to tell the two elevation tile resolutions apart.
 		/// </summary>
@@ -36,7 +37,7 @@ namespace EvleRex
    		public const double EARTH_RADIUS = 6378.16; // Radius of the earth in KM;
 		
 		//Climate Data
-		public const string TemperatureDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\TEMPAVE_ASCII.txt";
+		public static string TemperatureDataUrl = ConfigurationManager.AppSettings["TemperatureDataUrl"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\TEMPAVE_ASCII.txt";
 		/// <summary>
 		/// Temperature cells become degrees through (raw - 120) * 0.5.
 		/// </summary>
@@ -44,15 +45,15 @@ namespace EvleRex
 		public const int TemperatureIdaOffset = -120;
 		public const String TemperatureUnits = "C";
 
-		public const string SunshineFractionDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\SUNAVE_ASCII.txt";
+		public static string SunshineFractionDataUrl = ConfigurationManager.AppSettings["SunshineFractionDataUrl"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\SUNAVE_ASCII.txt";
 		public const double SunshineFractionIdaMultiplier = 1;
 		public const String SunshineFractionUnits = "%";
 
-		public const string BiomassDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\BIOMASS_ASCII.txt";
+		public static string BiomassDataUrl = ConfigurationManager.AppSettings["BiomassDataUrl"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\BIOMASS_ASCII.txt";
 		public const double BiomassIdaMultiplier = 20;
         public const String BiomassUnits = " grams of dry matter / m2 / year";
 
-		public const string RainfallDataUrl = "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\RAINTOT_ASCII.txt";
+		public static string RainfallDataUrl = ConfigurationManager.AppSettings["RainfallDataUrl"] ?? "C:\\Users\\sample.user\\Documents\\Projects\\WorldModel\\climate data\\summarised\\RAINTOT_ASCII.txt";
 		public const double RainfallIdaMultiplier = 50;
         public const String RainfallUnits = " mm annually";
 		
