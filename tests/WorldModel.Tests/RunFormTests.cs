@@ -41,12 +41,10 @@ namespace WorldModel.Tests
 		private Simulation Sim => Display.Simulation;
 
 		/// <summary>
-		/// Turns the camera to the cell and clicks it, as a user adding populations does, once the
-		/// window has settled at its size.
+		/// Turns the camera to the cell and clicks it, as a user adding populations does.
 		/// </summary>
 		private void ClickCell(Cell cell)
 		{
-			TestWorld.PumpUntil(() => false, 300);
 			var graphics = (QuickGraphicsControl)Display.Controls[0];
 			graphics.CameraPosition = Vector3.Normalize(new Vector3(-cell.Position.X, cell.Position.Y, cell.Position.Z)) * 6;
 			TestWorld.ClickMiddle(graphics);

@@ -8,6 +8,10 @@ using WorldModel.Engine.Configurations;
 using WorldModel.Engine.Models;
 using WorldModel.Engine.Simulations;
 using WorldModel.UI;
+using Xunit;
+
+// The forms share one UI thread, and the area data tests set the data paths and read the console.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WorldModel.Tests
 {
@@ -71,11 +75,13 @@ namespace WorldModel.Tests
 		}
 
 		/// <summary>
-		/// Moves the mouse to the middle of the control, lets it draw (which picks the polygon under
-		/// the mouse) and clicks there with the left button.
+		/// Once the window has settled at its size, moves the mouse to the middle of the control,
+		/// lets it draw (which picks the polygon under the mouse) and clicks there with the left
+		/// button.
 		/// </summary>
 		public static void ClickMiddle(Control graphics)
 		{
+			PumpUntil(() => false, 300);
 			var middle = new MouseEventArgs(MouseButtons.Left, 1, graphics.Width / 2, graphics.Height / 2, 0);
 			Raise(graphics, "OnMouseMove", middle);
 			graphics.Refresh();
