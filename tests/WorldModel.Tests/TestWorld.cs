@@ -25,7 +25,7 @@ namespace WorldModel.Tests
 
 		public static SimulationConfiguration SampleConfiguration()
 		{
-			_importedSimulationPath.Value.ToString();
+			_ = _importedSimulationPath.Value;
 			return new SimulationConfiguration(XDocument.Load(Program.DefaultSimulationPath));
 		}
 
