@@ -170,6 +170,7 @@ namespace WorldModel.Tests
 		{
 			WithRunWindow(() =>
 			{
+				Assert.True(Find<ToolStripTextBox>("StopTurnText").Width >= 90);
 				Find<ToolStripTextBox>("StopTurnText").Text = "4";
 				Click("StopTurnsTick");
 				Assert.False(Find<ToolStripTextBox>("StopTurnText").Enabled);

@@ -26,6 +26,10 @@ namespace WorldModel.UI.Forms
         public RunForm()
         {
             InitializeComponent();
+            // Mono sizes an empty ToolStripTextBox from its text, to no width at all; a minimum
+            // width keeps the designer's 100 pixels there and changes nothing on .NET.
+            foreach (var box in new[] { StopValuePercentOutOfRangeText, StopValueNumberTextBox, StopTurnText })
+                box.TextBox.MinimumSize = new System.Drawing.Size(100, 0);
 
             Text = "Run window (" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + ")";
             // The simulation is disposed together with the form, and a collection is forced so its
