@@ -12,7 +12,7 @@ namespace WorldModel.Tests
 {
 	/// <summary>
 	/// Area data from small climate grids and one elevation tile written to a temp folder: every
-	/// grid cell holds the same raw value but one missing biomass cell, and the tile n10w020 is
+	/// grid cell holds the same raw value but one missing biomass cell, and the tile n10w021, west of -20, is
 	/// 700 m high everywhere.
 	/// </summary>
 	public class DataTests
@@ -34,7 +34,7 @@ namespace WorldModel.Tests
 				tile[i] = 700 >> 8;
 				tile[i + 1] = 700 & 255;
 			}
-			File.WriteAllBytes(Path.Combine(_folder, "hgt", "n10w020.hgt"), tile);
+			File.WriteAllBytes(Path.Combine(_folder, "hgt", "n10w021.hgt"), tile);
 		}
 
 		/// <summary>
@@ -130,6 +130,8 @@ namespace WorldModel.Tests
 			Assert.Contains("Unsupported detail level", Assert.Throws<Exception>(() => DataLoader.GetTheGlobe(4)).Message);
 			Assert.Contains("Unsupported detail level", Assert.Throws<Exception>(() => DataLoader.GetTheGlobe(9)).Message);
 			Assert.Throws<FileNotFoundException>(() => DataLoader.GetTheGlobe(6));
+			// Each load closes its file, so the next one can open it again.
+			Assert.Equal(92, DataLoader.GetTheGlobe(5).Polygons.Count);
 		}
 
 		[Fact]
@@ -166,9 +168,11 @@ namespace WorldModel.Tests
 		{
 			var topology = new TopologyData(GlobalConstants.TopologyFilesUrl);
 
-			Assert.Equal("n10w020.hgt", topology.GetTopologyFileName(new LatLng(10.5, -20.5)));
-			Assert.Equal("s01e001.hgt", topology.GetTopologyFileName(new LatLng(-0.5, 0.5)));
-			Assert.Equal("n05w169.hgt", topology.GetTopologyFileName(new LatLng(5.2, 190.5)));
+			// A tile is named by its south-west corner.
+			Assert.Equal("n10w021.hgt", topology.GetTopologyFileName(new LatLng(10.5, -20.5)));
+			Assert.Equal("s01e000.hgt", topology.GetTopologyFileName(new LatLng(-0.5, 0.5)));
+			Assert.Equal("n00w001.hgt", topology.GetTopologyFileName(new LatLng(0.5, -0.5)));
+			Assert.Equal("n05w170.hgt", topology.GetTopologyFileName(new LatLng(5.2, 190.5)));
 			// A quarter from the tile's north edge and three quarters from its west edge.
 			var sample = topology.GetTopologyFileData(new LatLng(10.75, -20.25));
 			Assert.Equal(0, sample.FileListIndex);

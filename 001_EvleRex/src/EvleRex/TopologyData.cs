@@ -89,7 +89,7 @@ namespace EvleRex
 			if(GlobalConstants.BinaryReadMethod == 1)
 			{
 
-				using (BinaryReader But = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open)))
+				using (BinaryReader But = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
 					foreach (TopologyFileToCheckByteData BytesToCheckData in FileToCheckData.BytesToCheck)
 					{
@@ -116,7 +116,7 @@ namespace EvleRex
 			if (GlobalConstants.BinaryReadMethod == 3)
 			{
 				Byte[] bytes = new Byte[2];
-				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open)))
+				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
 					foreach (TopologyFileToCheckByteData BytesToCheckData in FileToCheckData.BytesToCheck)
 					{
@@ -155,7 +155,7 @@ namespace EvleRex
 				int blockSize = maxByteIndex - minByteIndex + 1 ;
 				Byte[] blockData = new Byte[blockSize];
 					
-				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open)))
+				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
 					reader.BaseStream.Position = (long)minByteIndex;
 					reader.Read(blockData, 0, blockSize);
@@ -233,7 +233,7 @@ namespace EvleRex
 		{
 			List<int> ElevationDataheightList = new List<int>();
 
-			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[DataGroup.FileListIndex].FileData.FullName, FileMode.Open)))
+			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[DataGroup.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 			{
 				foreach (int ByteIndex in DataGroup.ByteIndexList)
 				{
@@ -362,7 +362,7 @@ namespace EvleRex
 		public int ReadBinaryElevationData(TopologyFileData FileData)
 		{
 			int ElevationDataAtPointInMetres = 0;
-			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[FileData.FileListIndex].FileData.FullName, FileMode.Open)))
+			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[FileData.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 			{
 				int ByteIndex = FileData.ByteIndex;
 				But.BaseStream.Seek(ByteIndex, SeekOrigin.Begin);
@@ -479,7 +479,7 @@ namespace EvleRex
 				Focus.Lng = Focus.Lng + 360;
 			}
 
-			if (Focus.Lng <= -1)
+			if (Focus.Lng < 0)
 			{
 				FileName += "W";
 			}
@@ -490,11 +490,11 @@ namespace EvleRex
 
 			if (Focus.Lng < 0)
 			{
-				FileName += PadWithLeadingZeroes(Math.Floor(Math.Abs(Focus.Lng)).ToString(CultureInfo.InvariantCulture), 3);
+				FileName += PadWithLeadingZeroes(Math.Ceiling(Math.Abs(Focus.Lng)).ToString(CultureInfo.InvariantCulture), 3);
 			}
 			else
 			{
-				FileName += PadWithLeadingZeroes(Math.Ceiling(Math.Abs(Focus.Lng)).ToString(CultureInfo.InvariantCulture), 3);
+				FileName += PadWithLeadingZeroes(Math.Floor(Math.Abs(Focus.Lng)).ToString(CultureInfo.InvariantCulture), 3);
 			}
 
 			FileName += ".hgt";

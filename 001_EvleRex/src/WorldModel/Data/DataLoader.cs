@@ -42,10 +42,11 @@ namespace WorldModel.Data
 			    throw new Exception($"Unsupported detail level for the globe: {detailLevel}");
 		    }
 
-		    // The stream opened above is not disposed here, so the file stays open until it is
-		    // collected.
-		    object Result = XML.Deserialize(FS);
-		    return (RichPolyhedronFlat) Result;
+		    using (FS)
+		    {
+			    object Result = XML.Deserialize(FS);
+			    return (RichPolyhedronFlat) Result;
+		    }
 	    }
 
 	    public static RichPolyhedronFlat GetTheGlobe(string fileName)
