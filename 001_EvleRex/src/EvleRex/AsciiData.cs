@@ -62,7 +62,8 @@ namespace EvleRex
 			LongitudeDifferenceInRadians = Math.PI * LongitudeDifferenceInRadians / 180.0;
 
 			double distance = Math.Sin(LatitudeOneInRadians) * Math.Sin(LatitudeTwoInRadians) + Math.Cos(LatitudeOneInRadians) * Math.Cos(LatitudeTwoInRadians) * Math.Cos(LongitudeDifferenceInRadians);
-			distance = Math.Acos(distance);
+			// Rounding can put the cosine just above 1 for a point on itself, where Acos gives NaN.
+			distance = Math.Acos(Math.Min(distance, 1));
 			distance = distance * 180.0 / Math.PI;
 			distance = distance * 60 * 1.1515;
 
