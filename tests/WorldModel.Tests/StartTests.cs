@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -24,6 +25,30 @@ namespace WorldModel.Tests
 			int fertility = simulation.CellProperties.ToList().FindIndex(x => x.Name == "fertility");
 			Assert.All(simulation.Cells.Where(x => x.CurrentState.PropertyTerrain == 1), x => Assert.True(x.CurrentState.Properties[fertility] >= 1));
 			Assert.Contains(simulation.Cells, x => x.CurrentState.PropertyShore > 0);
+		}
+
+		[Fact]
+		public void FractionsReadTheSameUnderACommaDecimalCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				var simulation = TestWorld.SampleSimulation();
+				Assert.Equal(-14.5f, simulation.Configuration.CellProperties.Single(x => x.Name == "temperature").FromValue);
+				// The size formula multiplies by 1.15.
+				var population = TestWorld.AddPopulation(simulation, TestWorld.LandlockedCell(simulation));
+				simulation.TakeTurn();
+				Assert.Equal(115, population.CurrentState.SizeProperty, 3);
+
+				var size = simulation.Configuration.PopulationProperties.Single(x => x.Name == "size");
+				size.InitialValue = 0.5f;
+				Assert.Equal(0.5f, new PopulationPropertyConfiguration(size.ToXml()).InitialValue);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
@@ -32,16 +33,15 @@ namespace WorldModel.Engine.Configurations
         /// <summary>
         /// Every element except Notes is required. A missing element throws a
         /// NullReferenceException, and a non-numeric value throws a FormatException. Numbers are
-        /// parsed with the current culture, so a file saved under one culture may not load under
-        /// another.
+        /// parsed with the invariant culture, as ToXml writes them.
         /// </summary>
         public CellPropertyConfiguration(XElement x)
         {
             Name = x.XPathSelectElement("Name").Value;
             InitialFormula = x.XPathSelectElement("InitialFormula").Value;
             UpdateFormula = x.XPathSelectElement("UpdateFormula").Value;
-            FromValue = Convert.ToSingle(x.XPathSelectElement("FromValue").Value);
-            ToValue = Convert.ToSingle(x.XPathSelectElement("ToValue").Value);
+            FromValue = Convert.ToSingle(x.XPathSelectElement("FromValue").Value, CultureInfo.InvariantCulture);
+            ToValue = Convert.ToSingle(x.XPathSelectElement("ToValue").Value, CultureInfo.InvariantCulture);
             // Colours are stored as signed 32-bit ARGB integers, the same form ToXml writes with
             // ToArgb.
             FromColor = Color.FromArgb(Convert.ToInt32(x.XPathSelectElement("FromColor").Value));

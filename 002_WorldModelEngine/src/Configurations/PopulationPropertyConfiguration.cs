@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
@@ -34,17 +35,17 @@ namespace WorldModel.Engine.Configurations
         public PopulationPropertyConfiguration() { }
         /// <summary>
         /// Every element except Notes is required. A missing element throws a
-        /// NullReferenceException, and a bad number throws a FormatException. Numeric parsing
-        /// follows the current culture.
+        /// NullReferenceException, and a bad number throws a FormatException. Numbers are parsed
+        /// with the invariant culture, as ToXml writes them.
         /// </summary>
         public PopulationPropertyConfiguration(XElement x)
         {
             Name = x.XPathSelectElement("Name").Value;
             UpdateFormula = x.XPathSelectElement("UpdateFormula").Value;
             MergeFormula = x.XPathSelectElement("MergeFormula").Value;
-            InitialValue = Convert.ToSingle(x.XPathSelectElement("InitialValue").Value);
-            FromValue = Convert.ToSingle(x.XPathSelectElement("FromValue").Value);
-            ToValue = Convert.ToSingle(x.XPathSelectElement("ToValue").Value);
+            InitialValue = Convert.ToSingle(x.XPathSelectElement("InitialValue").Value, CultureInfo.InvariantCulture);
+            FromValue = Convert.ToSingle(x.XPathSelectElement("FromValue").Value, CultureInfo.InvariantCulture);
+            ToValue = Convert.ToSingle(x.XPathSelectElement("ToValue").Value, CultureInfo.InvariantCulture);
             FromColor = Color.FromArgb(Convert.ToInt32(x.XPathSelectElement("FromColor").Value));
             ToColor = Color.FromArgb(Convert.ToInt32(x.XPathSelectElement("ToColor").Value));
             ComputeOrder = Convert.ToInt32(Convert.ToInt32(x.XPathSelectElement("ComputeOrder").Value));

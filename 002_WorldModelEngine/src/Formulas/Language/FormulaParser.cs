@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using WorldModel.Engine.Common;
 
@@ -77,8 +78,8 @@ public class FormulaParser
                 };
 
                 // A number directly followed by a letter, as in "3x", or one that fails to parse,
-                // becomes Unknown.
-                if(decimal.TryParse(number.StringValue, out var d) && !AllowableStartNameCharacters.Contains(charAfter)) 
+                // becomes Unknown. The dot is always the decimal point, whatever the culture.
+                if(decimal.TryParse(number.StringValue, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) && !AllowableStartNameCharacters.Contains(charAfter)) 
                 {
                     number.NumberValue = d;
                 }
@@ -110,9 +111,9 @@ public class FormulaParser
             }
             else 
             {
-                // Fixed terms are tried before names, so "and" and "or" at the start of a word are
-                // taken as operators.
-                var matchingToken = Tokens.FirstOrDefault(x => formula.SubstringSafe(i, x.Key.Length) == x.Key);
+                // Fixed terms are tried before names; a word term such as "or" counts only when no
+                // name character follows it, so "order" stays a name.
+                var matchingToken = Tokens.FirstOrDefault(x => formula.SubstringSafe(i, x.Key.Length) == x.Key && !(AllowableStartNameCharacters.Contains(x.Key[0]) && i + x.Key.Length < chars.Length && AllowableRemainingNameCharacters.Contains(chars[i + x.Key.Length])));
 
                 if(matchingToken.Key != null) 
                 {
