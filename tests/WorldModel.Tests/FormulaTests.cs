@@ -38,6 +38,7 @@ namespace WorldModel.Tests
 		[InlineData("size + height", "Unknown term \"height\" in formula")]
 		[InlineData("(size + 1", "Unclosed scope")]
 		[InlineData("size 2", "Invalid formula at root level")]
+		[InlineData("1 + (size 2)", "Invalid formula in scope at 4")]
 		[InlineData("Round()", "Function call at 0 must have parameters")]
 		[InlineData("OtherHex.terrain", "Unknown term in formula - \"OtherHex.terrain\"")]
 		public void CompilationErrorsNameWhatIsWrong(string formula, string error)

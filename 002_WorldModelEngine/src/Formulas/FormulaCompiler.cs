@@ -280,9 +280,12 @@ namespace WorldModel.Engine.Formulas
                 }
                 else if(nodes[i].Token.Type == FormulaTokenType.CloseScope)
                 {
-                    // Depth can go below zero on an extra closing bracket; that is then reported
-                    // as an unclosed scope at the end.
+                    // An extra closing bracket is reported at once as an unclosed scope.
                     --scopeDepth;
+                    if(scopeDepth < 0)
+                    {
+                        throw new FormulaCompilationException("Unclosed scope", nodes[i].Token);
+                    }
                 }
 
                 if(isScopeStarted && scopeDepth == 0)
@@ -309,8 +312,8 @@ namespace WorldModel.Engine.Formulas
             {
                 throw new FormulaCompilationException("Unclosed scope")
                 {
-                    StartIndex = scopeStart,
-                    EndIndex = scopeEnd
+                    StartIndex = nodes[scopeStart].Token.StartIndex,
+                    EndIndex = nodes[nodes.Count - 1].Token.EndIndex
                 };
             }
         }
@@ -442,7 +445,7 @@ namespace WorldModel.Engine.Formulas
 
         /// <summary>
         /// Any node still of type None could not be identified by any pass and is reported with its
-        /// token position.
+        /// token position, as is a scope still holding several nodes that no operator joined.
         /// </summary>
         public void AssertNoUnknownNodes(List<FormulaNode> nodes)
         {
@@ -452,6 +455,10 @@ namespace WorldModel.Engine.Formulas
                 if(node.Type == FormulaNodeType.None)
                 {
                     throw new FormulaCompilationException("Unknown term \"" + node.Token.StringValue + "\" in formula", node.Token);
+                }
+                if(node.Type == FormulaNodeType.Scope && node.ChildNodes.Count > 1)
+                {
+                    throw new FormulaCompilationException("Invalid formula in scope at " + node.Token.StartIndex, node.Token);
                 }
                 AssertNoUnknownNodes(node.ChildNodes);
             }
