@@ -197,6 +197,17 @@ namespace WorldModel.Tests
 		}
 
 		[Fact]
+		public void CellColoursBlendAcrossTheRangeAndANaNBlendIsBlack()
+		{
+			var simulation = TestWorld.SampleSimulation();
+			var terrain = simulation.CellProperties[simulation.CellTerrainPropertyIndex];
+
+			Assert.Equal(terrain.ToColor, simulation.GetCellPropertyColor(simulation.CellTerrainPropertyIndex, 1));
+			terrain.ToValue = terrain.FromValue;
+			Assert.Equal(System.Drawing.Color.Black, simulation.GetCellPropertyColor(simulation.CellTerrainPropertyIndex, terrain.FromValue));
+		}
+
+		[Fact]
 		public void ConfigurationWithoutTerrainOrSizeIsRefused()
 		{
 			var configuration = TestWorld.SampleConfiguration();

@@ -148,7 +148,9 @@ namespace WorldModel.Engine.Simulations
             var transition = (value - cellProperty.FromValue) / (cellProperty.ToValue - cellProperty.FromValue);
             // Linear blend between the two colours. For example, from 0 to 100 at value 25 gives
             // 25% of the way from FromColor to ToColor. Values outside the range snap to the end
-            // colour.
+            // colour, and NaN, from a NaN value or a 0/0 range, is drawn black.
+            if (float.IsNaN(transition))
+                return Color.Black;
             if (transition <= 0)
                 return cellProperty.FromColor;
             if (transition >= 1)
@@ -1019,7 +1021,7 @@ namespace WorldModel.Engine.Simulations
                     }
                     else if(sourceState.MigrationInfos.Count > migrationInfoIndexMax)
                     {
-                        for(int i = migrationInfoIndexMax; i < sourceState.MigrationInfos.Count; i++)
+                        while(sourceState.MigrationInfos.Count > migrationInfoIndexMax)
                             sourceState.MigrationInfos.Remove(sourceState.MigrationInfos[sourceState.MigrationInfos.Count-1]);
                     }
 
