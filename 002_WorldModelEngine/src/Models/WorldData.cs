@@ -85,9 +85,7 @@ namespace WorldModel.Engine.Models
         {
             BinaryFormatter bf = new BinaryFormatter();
 
-            // OpenWrite does not truncate, so a shorter save over a longer file leaves trailing
-            // bytes from the old file.
-            using (FileStream file = File.OpenWrite(filePath))
+            using (FileStream file = File.Create(filePath))
             {
                 bf.Serialize(file, this);
             }
