@@ -19,9 +19,8 @@ namespace OpenGLTest3
 
         public static GLColorRgbaFloat ToRgbaFloat( this Color color )
         {
-            // Copies the 0..255 byte values unscaled, so a full channel becomes 255f rather than
-            // 1f.
-            return new GLColorRgbaFloat { R = color.R, G = color.G, B = color.B, A = color.A };
+            // Scales the 0..255 byte values to GL's 0..1 float range.
+            return new GLColorRgbaFloat { R = color.R / 255f, G = color.G / 255f, B = color.B / 255f, A = color.A / 255f };
         }
 
         public static GLColorRgbaUbyte ToRgbaUbyte( this Color color )

@@ -9,8 +9,8 @@ namespace OpenGLTest3
         public Vector3d Position;
 
         /// <summary>
-        /// The normal points from normalFrom through this vertex to the same distance beyond it;
-        /// from (0,0,0), vertex (1,2,3) gets normal (2,4,6). GL Normalize rescales it later.
+        /// The normal is the direction from normalFrom to this vertex; from (0,0,0), vertex (1,2,3)
+        /// gets normal (1,2,3). GL Normalize rescales it later.
         /// </summary>
         public Vertex( float x, float y, float z, Color color = default(Color), Vector3d normalFrom = default(Vector3d) )
         {
@@ -18,9 +18,9 @@ namespace OpenGLTest3
             Position.Y = y;
             Position.Z = z;
             Color = color;
-            Normal.X = 2 * x - normalFrom.X;
-            Normal.Y = 2 * y - normalFrom.Y;
-            Normal.Z = 2 * z - normalFrom.Z;
+            Normal.X = x - normalFrom.X;
+            Normal.Y = y - normalFrom.Y;
+            Normal.Z = z - normalFrom.Z;
         }
     }
 
