@@ -125,8 +125,9 @@ namespace WorldModel.Graphics
             {
                 MessageBox.Show(
                     $"Fatal Error{Environment.NewLine}{Environment.NewLine}{message}{Environment.NewLine}You need to upgrade your graphics card to run Alviria's World Model.{Environment.NewLine}Closing the application." );
-                // Exit only queues shutdown, so the GL setup below still runs on the old card.
-                Application.Exit();
+                // Application.Exit does nothing before the message loop starts, so the process ends
+                // here, before the GL setup below runs on the old card.
+                Environment.Exit( 1 );
             }
 
             /* Enable all of the features wes want */
@@ -167,9 +168,10 @@ namespace WorldModel.Graphics
         
         private void InitializeMousePicking()
         {
-            // -1 marks no selection and no mouse position yet; HasMouseCoordinates depends on
-            // this.
+            // -1 marks no selection, no polygon under the mouse and no mouse position yet;
+            // HasMouseCoordinates depends on this.
             SelectedPolygonId = -1;
+            MouseOverPolygonId = -1;
             LastMouseX = -1;
             LastMouseY = -1;
 
@@ -398,10 +400,11 @@ namespace WorldModel.Graphics
 
                 Byte4 colors =
                     default( Byte4 );
-                // Window y grows downward and GL y grows upward, so the row is flipped; this is
+                // Window y grows downward and GL y grows upward, so the row is flipped (row 0 at the
+                // top is GL row Height - 1); this is
                 // read before the visible clear wipes the id image. Only RGB is read, since the
                 // framebuffer may have no alpha channel, so ids use the low three bytes and A stays 0.
-                GL.ReadPixels( LastMouseX, Height - LastMouseY, 1, 1, PixelFormat.Rgb, PixelType.UnsignedByte, ref colors );
+                GL.ReadPixels( LastMouseX, Height - 1 - LastMouseY, 1, 1, PixelFormat.Rgb, PixelType.UnsignedByte, ref colors );
                 uint id = colors.ToUInt32();
                 // 0xFFFFFF, the background, becomes uint.MaxValue, which casts to -1, so empty space
                 // reads as the same "none" value used for selection.
@@ -419,7 +422,7 @@ namespace WorldModel.Graphics
             else
             {
                 // Set without raising MouseOverPolygonChanged.
-                MouseOverPolygonId = 0;
+                MouseOverPolygonId = -1;
             }
 
             GL.ClearColor( 0.1f, 0.1f, 0.1f, 1.0f );
