@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -229,6 +230,50 @@ namespace WorldModel.Tests
 				TestWorld.PumpUntil(() => false, 300);
 
 				// Size grows 15% a turn from 100: 115 on turn 2, 132 on turn 3.
+				Assert.Equal(3, Sim.TurnCounter.CurrentTurn);
+			});
+		}
+
+		/// <summary>
+		/// Clicks the button and, in the file dialog it opens, types the path and accepts it.
+		/// </summary>
+		private void ClickAndChooseFile(string name, string path)
+		{
+			var chooser = new Timer { Interval = 100 };
+			chooser.Tick += (s, e) =>
+			{
+				var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != _form);
+				if (dialog == null)
+					return;
+				chooser.Stop();
+				dialog.Controls.OfType<ComboBox>().First(x => x.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+				dialog.Controls.OfType<Button>().First(x => x.Text == "Open" || x.Text == "Save").PerformClick();
+			};
+			chooser.Start();
+			Click(name);
+			chooser.Dispose();
+		}
+
+		[Fact]
+		public void ALoadedWorldStateReplacesTheRunningOneAndKeepsTheTickedStopPoints()
+		{
+			WithRunWindow(() =>
+			{
+				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wldx");
+				var cell = LandCell();
+				TestWorld.AddPopulation(Sim, cell);
+				ClickAndChooseFile("SaveWorldStateButton", path);
+				var saved = Sim;
+				Find<ToolStripTextBox>("StopTurnText").Text = "3";
+				Click("StopTurnsTick");
+
+				ClickAndChooseFile("LoadWorldStateButton", path);
+				Assert.NotSame(saved, Sim);
+				Assert.Equal(cell.Id, Sim.Populations.Single().Cell.Id);
+				Click("PlayButton");
+				TestWorld.PumpUntil(() => Sim.TurnCounter.CurrentTurn >= 3);
+				TestWorld.PumpUntil(() => false, 300);
+
 				Assert.Equal(3, Sim.TurnCounter.CurrentTurn);
 			});
 		}

@@ -462,6 +462,9 @@ namespace WorldModel.UI.Forms
         {
             if (IsRunning)
             {
+                // Check-on-click has already ticked it, so it is unticked again: no populations
+                // are added while turns run.
+                AddPopulationButton.Checked = false;
                 return;
             }
 
@@ -512,6 +515,11 @@ namespace WorldModel.UI.Forms
                 // simulation is swapped only once both steps succeed.
                 var sim = WorldDataUtilities.LoadSimulationFromWorldData(_config, wd);
                 LoadSimulation(sim);
+                // The ticked stop points, whose entries stay locked, apply to the loaded world too.
+                StopOutOfRangeTick_CheckedChanged(null, null);
+                StopInfinityTick_CheckedChanged(null, null);
+                StopTurnsTick_CheckedChanged(null, null);
+                StopValueTick_CheckedChanged(null, null);
             }
             catch (Exception ex)
             {
