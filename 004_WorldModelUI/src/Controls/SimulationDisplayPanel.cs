@@ -91,6 +91,10 @@ namespace WorldModel.UI.Controls
 			}
 			set
 			{
+				if (_sim != null)
+				{
+					_sim.TurnTaken -= _simulation_TurnTaken;
+				}
 				_sim = value;
 				if (_sim != null)
 				{
@@ -577,6 +581,10 @@ namespace WorldModel.UI.Controls
 			SelectedCellChanged = null;
 			MouseOverCell = null;
 			MouseOverCellChanged = null;
+			if (_sim != null)
+			{
+				_sim.TurnTaken -= _simulation_TurnTaken;
+			}
 			_sim = null;
 			_starsMesh = null;
 			_populationAggregatesMesh = null;
