@@ -16,7 +16,7 @@ namespace EvleRex
         /// </summary>
         private const int IdaNoData = 254;
         public string FileUrl = "";
-        public int[,] Dataset = new int[361, 721];
+        public int[,] Dataset = new int[GlobalConstants.MaxDataRows, GlobalConstants.MaxDataCols];
 
         public double ValueMultiplier;
         public int ValueOffset;
@@ -95,23 +95,21 @@ namespace EvleRex
 				return CoordsList;
 			}
 
-            // The "Row" names hold column bounds and the "Col" names hold row bounds; the
-            // IdaCoords calls below pass them in the matching order.
-            int RowMax = BasePoint.Col + CurrentOffset;
-            int RowMin = BasePoint.Col - CurrentOffset;
-            int ColMax = BasePoint.Row + CurrentOffset;
-            int ColMin = BasePoint.Row - CurrentOffset;
+            int ColMax = BasePoint.Col + CurrentOffset;
+            int ColMin = BasePoint.Col - CurrentOffset;
+            int RowMax = BasePoint.Row + CurrentOffset;
+            int RowMin = BasePoint.Row - CurrentOffset;
 
 			// The full left and right sides, corners included.
-			for (int i = ColMin; i <= ColMax; i++){
-				CoordsList.Add(new IdaCoords(i, RowMin));
-				CoordsList.Add(new IdaCoords(i, RowMax));
+			for (int i = RowMin; i <= RowMax; i++){
+				CoordsList.Add(new IdaCoords(i, ColMin));
+				CoordsList.Add(new IdaCoords(i, ColMax));
 			}
 
 			// The top and bottom sides without their ends, so corners are not added twice.
-			for(int i = RowMin + 1; i < RowMax; i++){
-				CoordsList.Add(new IdaCoords(ColMin, i));
-				CoordsList.Add(new IdaCoords(ColMax, i));
+			for(int i = ColMin + 1; i < ColMax; i++){
+				CoordsList.Add(new IdaCoords(RowMin, i));
+				CoordsList.Add(new IdaCoords(RowMax, i));
 			}
 
 			return CoordsList;
@@ -129,7 +127,7 @@ namespace EvleRex
 
             // Stored value = (raw + offset) * multiplier; for temperature, raw 150 gives (150 -
             // 120) * 0.5 = 15.
-            return new IdaData(idaPoint, true, ((double)dataValue + (double)ValueOffset) * ValueMultiplier);
+            return new IdaData(idaPoint, true, (dataValue + ValueOffset) * ValueMultiplier);
 
         }
 

@@ -60,9 +60,10 @@ namespace EvleRex
 		public const int ZeroIdaOffset = 0;
 
 		/// <summary>
-		/// Selects which read method is used on elevation files: 0 for the first, 1 for the second.
+		/// Selects which of the four read methods (1 to 4) ProcessTopologyPoints uses on elevation
+		/// files.
 		/// </summary>
-		public static int BinaryReadMethod = 1;//0 for first read, 1 for second read
+		public static int BinaryReadMethod = 1;
 
 	}
 }

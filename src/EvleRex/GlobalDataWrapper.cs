@@ -169,14 +169,14 @@ namespace EvleRex
         {
 
             while (ParsedRow < 0){
-                ParsedRow += 361;
+                ParsedRow += GlobalConstants.MaxDataRows;
             }
             while (ParsedCol < 0){
-                ParsedCol += 721;
+                ParsedCol += GlobalConstants.MaxDataCols;
             }
 
-            ParsedRow %= 361;
-            ParsedCol %= 721;
+            ParsedRow %= GlobalConstants.MaxDataRows;
+            ParsedCol %= GlobalConstants.MaxDataCols;
 
             Row = ParsedRow;
             Col = ParsedCol;

@@ -54,7 +54,7 @@ namespace EvleRex
 		/// </summary>
 		public void StoreTopologyPointsToCheck(int HexIndex, LatLng Focus, double Radius)
 		{
-			List<LatLng> PointsList = GetDistributedListOfPoints(Focus, Radius, 512);
+			List<LatLng> PointsList = GetDistributedListOfPoints(Focus, Radius, GlobalConstants.NumberOfTopologyPointsToInspect);
 			foreach (LatLng Point in PointsList)
 			{
 				TopologyFileData FileData = GetTopologyFileData(Point);
@@ -66,8 +66,6 @@ namespace EvleRex
 				else
 				{
 					SortedFileList.Values[FileData.FileListIndex].BytesToCheck.Add(new TopologyFileToCheckByteData(FileData.ByteIndex, HexIndex));
-
-					int count = SortedFileList.Values[FileData.FileListIndex].BytesToCheck.Count;
 				}
 			}
 
@@ -89,14 +87,13 @@ namespace EvleRex
 			if(GlobalConstants.BinaryReadMethod == 1)
 			{
 
-				using (BinaryReader But = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
 					foreach (TopologyFileToCheckByteData BytesToCheckData in FileToCheckData.BytesToCheck)
 					{
-						int ByteIndex = BytesToCheckData.ByteIndex;
-						But.BaseStream.Seek(ByteIndex, SeekOrigin.Begin);
-						Byte b1 = But.ReadByte();
-						Byte b2 = But.ReadByte();
+						reader.BaseStream.Seek(BytesToCheckData.ByteIndex, SeekOrigin.Begin);
+						Byte b1 = reader.ReadByte();
+						Byte b2 = reader.ReadByte();
 						int DataValue = 256 * b1 + b2;
 						polygonElevationPointsList[BytesToCheckData.HexIndex].Add(DataValue);
 					}
@@ -120,7 +117,7 @@ namespace EvleRex
 				{
 					foreach (TopologyFileToCheckByteData BytesToCheckData in FileToCheckData.BytesToCheck)
 					{
-						reader.BaseStream.Position = (long)BytesToCheckData.ByteIndex;
+						reader.BaseStream.Position = BytesToCheckData.ByteIndex;
 						reader.Read(bytes, 0, 2);
 						int v = 256 * bytes[0] + bytes[1];
 						polygonElevationPointsList[BytesToCheckData.HexIndex].Add(v);
@@ -157,7 +154,7 @@ namespace EvleRex
 					
 				using (BinaryReader reader = new BinaryReader(File.Open(FileToCheckData.FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
-					reader.BaseStream.Position = (long)minByteIndex;
+					reader.BaseStream.Position = minByteIndex;
 					reader.Read(blockData, 0, blockSize);
 					foreach (TopologyFileToCheckByteData BytesToCheckData in FileToCheckData.BytesToCheck)
 					{
@@ -183,9 +180,7 @@ namespace EvleRex
 		public TopologyDataTypeSummary GetElevationData(LatLng Focus, double Radius)
 		{
 			List<int> PointsFound = FillElevationDataPointList(Focus, Radius);
-			TopologyDataTypeSummary Result = GetTopologyDataTypeSummaryFromPointsFound(PointsFound);
-
-			return Result;
+			return GetTopologyDataTypeSummaryFromPointsFound(PointsFound);
 		}
 		#endregion
 
@@ -199,7 +194,7 @@ namespace EvleRex
 		{
 			List<int> ElevationDataheightList = new List<int>();
 
-			List<LatLng> PointsList = GetDistributedListOfPoints(Focus, Radius, 512);
+			List<LatLng> PointsList = GetDistributedListOfPoints(Focus, Radius, GlobalConstants.NumberOfTopologyPointsToInspect);
 			List<TopologyFileData> FileDataList = new List<TopologyFileData>();
 			foreach (LatLng Point in PointsList)
 			{
@@ -233,17 +228,14 @@ namespace EvleRex
 		{
 			List<int> ElevationDataheightList = new List<int>();
 
-			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[DataGroup.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+			using (BinaryReader reader = new BinaryReader(File.Open(SortedFileList.Values[DataGroup.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 			{
 				foreach (int ByteIndex in DataGroup.ByteIndexList)
 				{
-					int ElevationDataAtPointInMetres = 0;
-					int index = ByteIndex;
-					But.BaseStream.Seek(index, SeekOrigin.Begin);
-					Byte b1 = But.ReadByte();
-					Byte b2 = But.ReadByte();
-					ElevationDataAtPointInMetres = 256 * b1 + b2;
-					ElevationDataheightList.Add(ElevationDataAtPointInMetres);
+					reader.BaseStream.Seek(ByteIndex, SeekOrigin.Begin);
+					Byte b1 = reader.ReadByte();
+					Byte b2 = reader.ReadByte();
+					ElevationDataheightList.Add(256 * b1 + b2);
 				}
 			}
 
@@ -278,8 +270,7 @@ namespace EvleRex
 		/// </summary>
 		public static LatLng FindPointAtDistanceFrom(LatLng startPoint, double initialBearingRadians, double distanceKilometres)
 		{
-			const double earthRadiusKm = 6378.16;
-			double distRatio = distanceKilometres / earthRadiusKm;
+			double distRatio = distanceKilometres / GlobalConstants.EARTH_RADIUS;
 			double distRatioSine = Math.Sin(distRatio);
 			double distRatioCosine = Math.Cos(distRatio);
 			double startLatRad = DegreesToRadians(startPoint.Lat);
@@ -327,7 +318,7 @@ namespace EvleRex
 				}
 			}
 
-			Result.LandHex = ((double)ValidPointsFound.Count / ((double)ValidPointsFound.Count + (double)InvalidPointsCount)) > 0.5;
+			Result.LandHex = ((double)ValidPointsFound.Count / (ValidPointsFound.Count + InvalidPointsCount)) > GlobalConstants.LandHexThreshold;
 			Result.InvalidDataCount = InvalidPointsCount;
 			Result.ValidDataCount = ValidPointsFound.Count;
 			Result.AverageDataValue = ValidPointsFound.Count == 0 ? 0 : Math.Round(ValidPointsFound.Average(), 2);
@@ -361,17 +352,13 @@ namespace EvleRex
 
 		public int ReadBinaryElevationData(TopologyFileData FileData)
 		{
-			int ElevationDataAtPointInMetres = 0;
-			using (BinaryReader But = new BinaryReader(File.Open(SortedFileList.Values[FileData.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+			using (BinaryReader reader = new BinaryReader(File.Open(SortedFileList.Values[FileData.FileListIndex].FileData.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 			{
-				int ByteIndex = FileData.ByteIndex;
-				But.BaseStream.Seek(ByteIndex, SeekOrigin.Begin);
-				Byte b1 = But.ReadByte();
-				Byte b2 = But.ReadByte();
-				ElevationDataAtPointInMetres = 256 * b1 + b2;
+				reader.BaseStream.Seek(FileData.ByteIndex, SeekOrigin.Begin);
+				Byte b1 = reader.ReadByte();
+				Byte b2 = reader.ReadByte();
+				return 256 * b1 + b2;
 			}
-
-			return ElevationDataAtPointInMetres;
 		}
 
 		/// <summary>
@@ -390,35 +377,33 @@ namespace EvleRex
 				return Result;
 			}
 
-			double TopRight;
+			double FractionFromNorthEdge;
 
-			// TopRight is the fraction from the tile's north edge, TopLeft the fraction from its
-			// west edge.
 			if (Focus.Lat < 0)
 			{
-				TopRight = Math.Abs(Focus.Lat - Math.Truncate(Focus.Lat));
+				FractionFromNorthEdge = Math.Abs(Focus.Lat - Math.Truncate(Focus.Lat));
 			}
 			else
 			{
-				TopRight = 1 - (Focus.Lat - Math.Truncate(Focus.Lat));
+				FractionFromNorthEdge = 1 - (Focus.Lat - Math.Truncate(Focus.Lat));
 			}
 
-			double TopLeft;
+			double FractionFromWestEdge;
 
 			if (Focus.Lng < 0)
 			{
-				TopLeft = 1 - Math.Abs(Focus.Lng - Math.Truncate(Focus.Lng));
+				FractionFromWestEdge = 1 - Math.Abs(Focus.Lng - Math.Truncate(Focus.Lng));
 			}
 			else
 			{
-				TopLeft = Focus.Lng - Math.Truncate(Focus.Lng);
+				FractionFromWestEdge = Focus.Lng - Math.Truncate(Focus.Lng);
 			}
 
 			int RowCount, ColCount;
 
 			// A file of 25934402 bytes is 3601 x 3601 two-byte samples; every other size is
 			// treated as 1201 x 1201.
-			if (this.SortedFileList.Values[Result.FileListIndex].FileData.Length == 25934402)
+			if (this.SortedFileList.Values[Result.FileListIndex].FileData.Length == GlobalConstants.OneArcSecondFileSize)
 			{
 				RowCount = 3601;
 				ColCount = 3601;
@@ -429,8 +414,8 @@ namespace EvleRex
 				ColCount = 1201;
 			}
 
-			int Col = (int)Math.Floor(TopLeft * RowCount);
-			int Row = (int)Math.Floor(TopRight * ColCount);
+			int Col = (int)Math.Floor(FractionFromWestEdge * ColCount);
+			int Row = (int)Math.Floor(FractionFromNorthEdge * RowCount);
 
 			int ElevationDataArrayIndex = 0;
 
@@ -438,7 +423,7 @@ namespace EvleRex
 			// zero; e.g. Row 2, Col 3 on a 1201 grid gives 1201 * 2 * 1 + 2 * 2 = 2406.
 			if (Row > 0)
 			{
-				ElevationDataArrayIndex += RowCount * 2 * (Row - 1);
+				ElevationDataArrayIndex += ColCount * 2 * (Row - 1);
 			}
 
 			if (Col > 0)
@@ -526,11 +511,11 @@ namespace EvleRex
 
 			// Files with the same name in different folders are reduced to the first one found,
 			// since names are the list keys and duplicates would make Add throw.
-			var c = dir.GetFiles("*", SearchOption.AllDirectories).GroupBy(x => x.Name).Select(x => x.First()).ToList();
+			var files = dir.GetFiles("*", SearchOption.AllDirectories).GroupBy(x => x.Name).Select(x => x.First()).ToList();
 
-			foreach (FileInfo File in c)
+			foreach (FileInfo file in files)
 			{
-				SortedFileList.Add(File.Name.ToLower(), new TopologyFileToCheckData(File));
+				SortedFileList.Add(file.Name.ToLower(), new TopologyFileToCheckData(file));
 			}
 		}
 		#endregion

@@ -44,8 +44,7 @@ namespace WorldModel.Data
 
 		    using (FS)
 		    {
-			    object Result = XML.Deserialize(FS);
-			    return (RichPolyhedronFlat) Result;
+			    return (RichPolyhedronFlat) XML.Deserialize(FS);
 		    }
 	    }
 
@@ -54,8 +53,7 @@ namespace WorldModel.Data
 		    XmlSerializer XML = new XmlSerializer(typeof(RichPolyhedronFlat));
 		    using (FileStream FS = new FileStream(fileName, FileMode.Open))
 		    {
-			    object Result = XML.Deserialize(FS);
-			    return (RichPolyhedronFlat)Result;
+			    return (RichPolyhedronFlat)XML.Deserialize(FS);
 		    }
 		}
 
@@ -63,8 +61,7 @@ namespace WorldModel.Data
 	    {
 		    using (FileStream inputFileStream = File.OpenRead(mapDataFilePath))
 		    {
-			    MapData mapData = MapData.FromBinary(inputFileStream);
-			    return mapData;
+			    return MapData.FromBinary(inputFileStream);
 			}
 		}
 
@@ -162,7 +159,6 @@ namespace WorldModel.Data
 				    AdjacentCellIds = new List<int>()
 			    };
 
-				var t1 = source.AreaData.ElevationData.LandHex;
 			    mapData.CellProperties[0].CellValues[index] = source.AreaData.ElevationData.LandHex ? 1 : 0;
 
 			    mapData.CellProperties[1].CellValues[index] = (float) source.AreaData.ElevationData.AverageDataValue;
