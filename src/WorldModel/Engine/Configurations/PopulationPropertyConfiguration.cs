@@ -48,7 +48,7 @@ namespace WorldModel.Engine.Configurations
             ToValue = Convert.ToSingle(x.XPathSelectElement("ToValue").Value, CultureInfo.InvariantCulture);
             FromColor = Color.FromArgb(Convert.ToInt32(x.XPathSelectElement("FromColor").Value));
             ToColor = Color.FromArgb(Convert.ToInt32(x.XPathSelectElement("ToColor").Value));
-            ComputeOrder = Convert.ToInt32(Convert.ToInt32(x.XPathSelectElement("ComputeOrder").Value));
+            ComputeOrder = Convert.ToInt32(x.XPathSelectElement("ComputeOrder").Value);
             Notes = x.XPathSelectElement("Notes")?.Value;
         }
 

@@ -77,8 +77,7 @@ namespace WorldModel.Engine.Models
 
             using (FileStream file = File.OpenRead(filePath))
             {
-                WorldData data = (WorldData)bf.Deserialize(file);
-                return data;
+                return (WorldData)bf.Deserialize(file);
             }
         }
         public void ToFile(string filePath)

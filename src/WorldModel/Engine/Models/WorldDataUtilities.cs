@@ -13,7 +13,7 @@ namespace WorldModel.Engine.Models
 		/// </summary>
 		public static WorldData SaveSimulationWorldData(this Simulation simulation)
 		{
-			WorldData newWorldData = new WorldData
+			return new WorldData
 			{
 				CurrentTurn = simulation.TurnCounter.CurrentTurn,
 				PopulationProperties = simulation.PopulationProperties.Select(x => new WorldData.PopulationPropertyData
@@ -55,7 +55,6 @@ namespace WorldModel.Engine.Models
 					}).ToArray(),
 				JourneyRootData = ToJourneyNodeData(simulation.JourneyRoot),
 			};
-			return newWorldData;
 		}
 
 		private static WorldData.JourneyNodeData ToJourneyNodeData(JourneyNode journeyNode)
@@ -99,12 +98,11 @@ namespace WorldModel.Engine.Models
 			// added, removed or reordered properties still loads; -1 marks a property absent from
 			// the file.
 			var cellPropertyMapper = newSimulation.CellProperties.Select(x => worldData.CellProperties.IndexOfMatch(xx => xx.Name.ToLower() == x.Name.ToLower())).ToArray();
-			var data_CellsWithId = newSimulation.Cells.ToDictionary(x => x.Id);
-			var world_CellsWithId = worldData.CellsData.ToDictionary(x => x.Id);
+			var cellsDataById = worldData.CellsData.ToDictionary(x => x.Id);
 			for (int i = 0; i < newSimulation.Cells.Count; i++)
 			{
 				Cell cell = newSimulation.Cells[i];
-				var cellData = world_CellsWithId[cell.Id];
+				var cellData = cellsDataById[cell.Id];
 				for (int j = 0; j < newSimulation.CellPropertiesCount; j++)
 				{
 					// Cell properties missing from the file keep whatever value the new simulation

@@ -9,7 +9,6 @@ using WorldModel.Engine.Common;
 using System.Drawing;
 using System.Xml.Linq;
 using WorldModel.Engine.Formulas.Attributes;
-using WorldModel.Engine.Simulations;
 
 namespace WorldModel.Engine.Simulations
 {
@@ -115,12 +114,12 @@ namespace WorldModel.Engine.Simulations
         /// </summary>
         float[][] _updatePopulationPropertiesFuncParameters = new float[6][];
         float[][] _migratePotentialFuncParameters = new float[10][];
-        float[] _migratePotentialSpecialParameters = new float[6];
+        float[] _migratePotentialSpecialParameters = new float[(int)SpecialParameterIndex.MAX];
         float[][] _migratePercentageFuncParameters = new float[9][];
         Random _seaMigrationRandom = new Random();
         float[][] _joinFuncParameters = new float[2][];
         float[][] _mergeFuncParameters = new float[8][];
-        float[] _mergeFuncSpecialParameters = new float[6];
+        float[] _mergeFuncSpecialParameters = new float[(int)SpecialParameterIndex.MAX];
         float[][] _splitFuncParameters = new float[6][];
 #pragma warning restore CS0649 // We set these variable at some point in the future
 
@@ -869,8 +868,8 @@ namespace WorldModel.Engine.Simulations
                     throw new Exception("Recycled population in hex");
         }
 
-        public void AssertNoPopulationsAreMisunderstandingAliveness(Population populationz = null)
-        { foreach(var pop in populationz == null ? Populations : new List<Population> { populationz})
+        public void AssertNoPopulationsAreMisunderstandingAliveness(Population population = null)
+        { foreach(var pop in population == null ? Populations : new List<Population> { population})
             { if(pop.CurrentState.IsAliveNow && pop.EndTurn.HasValue && pop.EndTurn.Value <= TurnCounter.CurrentTurn)
                     throw new Exception("Population thinks it's alive but actually dead");
                 if(pop.CurrentState.IsAliveNow && pop.EndTurn.HasValue && pop.EndTurn.Value <= TurnCounter.CurrentTurn)
@@ -974,9 +973,9 @@ namespace WorldModel.Engine.Simulations
         }
         public void CalculateMigrationPotentials()
         {
-            // Slot 9 always points at the shared special-parameter array. Only entries 2 and 3 are
-            // written here: 2 is 1 when the target already holds this identity, 3 is 1 for a sea
-            // route.
+            // Slot 9 always points at the shared special-parameter array. Only IsSameIdentity and
+            // IsSeaMigration are written here: the first is 1 when the target already holds this
+            // identity, the second is 1 for a sea route.
             _migratePotentialFuncParameters[9] = _migratePotentialSpecialParameters;
             foreach (var hex in CellsWhichHaveEverBeenPopulatedList)
             {
@@ -1063,8 +1062,8 @@ namespace WorldModel.Engine.Simulations
                                     }
                                 }
 
-                                _migratePotentialSpecialParameters[2] = migrationInfo.HasSameIdentityAlready ? 1f : 0f;
-                                _migratePotentialSpecialParameters[3] = migrationInfo.IsSeaMigration ? 1f : 0f;
+                                _migratePotentialSpecialParameters[(int)SpecialParameterIndex.IsSameIdentity] = migrationInfo.HasSameIdentityAlready ? 1f : 0f;
+                                _migratePotentialSpecialParameters[(int)SpecialParameterIndex.IsSeaMigration] = migrationInfo.IsSeaMigration ? 1f : 0f;
 
                                 var targetState = migrationInfo.Cell.CurrentState;
                                 _migratePotentialFuncParameters[6] = targetState.Properties;
@@ -1302,10 +1301,10 @@ namespace WorldModel.Engine.Simulations
 
                 if (i == PopulationSizePropertyIndex)   
                     continue;
-                // Entries 4 and 5 of the special parameters hold this property's dominant and
-                // subservient values, so one shared formula can merge any property.
-                _mergeFuncSpecialParameters[4] = _dominantPopulationPropertiesCopy[i];
-                _mergeFuncSpecialParameters[5] = _subservientPopulationPropertiesCopy[i];
+                // MergeValue1 and MergeValue2 of the special parameters hold this property's
+                // dominant and subservient values, so one shared formula can merge any property.
+                _mergeFuncSpecialParameters[(int)SpecialParameterIndex.MergeValue1] = _dominantPopulationPropertiesCopy[i];
+                _mergeFuncSpecialParameters[(int)SpecialParameterIndex.MergeValue2] = _subservientPopulationPropertiesCopy[i];
                 props[i] = mergeFunc(_mergeFuncParameters);
             }
             EndPopulation(subservientPopulation);
@@ -1412,16 +1411,16 @@ namespace WorldModel.Engine.Simulations
         { // Sort the populations of every populated cell by dominance and refresh their stack positions...
             var comparer = new PopulationDominanceDescendingComparer();
             foreach (var cell in CellsWhichHaveEverBeenPopulatedList)
-            { var ct = cell.CurrentState.Populations.Count;
-                if(ct == 0)
+            { var count = cell.CurrentState.Populations.Count;
+                if(count == 0)
                     continue;
 
-                if(ct == 1)
+                if(count == 1)
                     cell.CurrentState.Populations[0].CurrentState.StackPosition = 0;
                 else
                 {
                     cell.CurrentState.Populations.Sort(comparer);
-                    for(int i = 0; i < ct; i++)
+                    for(int i = 0; i < count; i++)
                         cell.CurrentState.Populations[i].CurrentState.StackPosition = i;
                 }
             }

@@ -52,13 +52,13 @@ public static class FormulaFuncRendererMethods
     public static float Rnd(float x) => CanBeInt(x + 1) && x > 0 ? (float)Random.Next((int)x + 1) : 0;
     public static float Root(float x, float y) => (float)Math.Pow(x, 1f / y);
     /// <summary>
-    /// Despite the name, this caps the value at min: Min(5, 3) is 3.
+    /// Caps the value at the limit: Min(5, 3) is 3.
     /// </summary>
-    public static float Min(float value, float min) => value > min ? min : value;
+    public static float Min(float value, float limit) => value > limit ? limit : value;
     /// <summary>
-    /// Raises the value to at least max: Max(1, 3) is 3.
+    /// Raises the value to at least the limit: Max(1, 3) is 3.
     /// </summary>
-    public static float Max(float value, float max) => value < max ? max : value;
+    public static float Max(float value, float limit) => value < limit ? limit : value;
     public static float Range(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static float If(float condition, float then, float @else) => condition == 0 ? @else : then;
     public static float Average(float value1, float value2) => (value1 + value2) / 2;
