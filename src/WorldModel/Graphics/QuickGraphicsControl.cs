@@ -68,20 +68,9 @@ namespace WorldModel.Graphics
 
         private void InitializeOpenGLSettings()
         {
-            float[] mat_ambient =
-            {
-            1,1,1,1
-            };
-            float[] mat_specular ={
-            50f
-            };
             float[] light_position =
             {
             0,0,10,0
-            };
-            float[] model_ambient =
-            {
-            0.5f,0.5f,0.5f,1
             };
 
             GL.Enable( EnableCap.DepthTest );
@@ -387,15 +376,15 @@ namespace WorldModel.Graphics
                 foreach ( QuickMesh mesh in Meshes.Where( x => x.IsVisible && x.HasPolygonIds ) )
                 {
                     GL.BindBuffer( BufferTarget.ArrayBuffer, mesh.GlPositionsBufferId );
-                    GL.VertexPointer( 3, VertexPointerType.Float, sizeof( float ) * 3, IntPtr.Zero );
+                    GL.VertexPointer( 3, QuickMesh.GlVertexPointerType, QuickMesh.GlVertexStride, IntPtr.Zero );
 
                     GL.BindBuffer( BufferTarget.ArrayBuffer, mesh.GlPolygonIdsBufferId );
                     // Polygon ids are sent as four unsigned bytes per vertex, so picking fails
                     // unless each triangle's vertices share one id.
-                    GL.ColorPointer( 4, ColorPointerType.UnsignedByte, sizeof( byte ) * 4, IntPtr.Zero );
+                    GL.ColorPointer( 4, QuickMesh.GlColorPointerType, QuickMesh.GlColorStride, IntPtr.Zero );
 
                     GL.BindBuffer( BufferTarget.ElementArrayBuffer, mesh.GlElementsBufferId );
-                    GL.DrawElements( PrimitiveType.Triangles, mesh.Elements.Length, DrawElementsType.UnsignedInt, IntPtr.Zero );
+                    GL.DrawElements( QuickMesh.GlPrimitiveType, mesh.Elements.Length, QuickMesh.GlDrawElementsType, IntPtr.Zero );
                 }
 
                 Byte4 colors =
@@ -436,13 +425,13 @@ namespace WorldModel.Graphics
             foreach ( QuickMesh mesh in Meshes.Where( x => x.IsVisible ) )
             {
                 GL.BindBuffer( BufferTarget.ArrayBuffer, mesh.GlPositionsBufferId );
-                GL.VertexPointer( 3, VertexPointerType.Float, sizeof( float ) * 3, IntPtr.Zero );
+                GL.VertexPointer( 3, QuickMesh.GlVertexPointerType, QuickMesh.GlVertexStride, IntPtr.Zero );
                 GL.BindBuffer( BufferTarget.ArrayBuffer, mesh.GlNormalsBufferId );
-                GL.NormalPointer( NormalPointerType.Float, sizeof( float ) * 3, IntPtr.Zero );
+                GL.NormalPointer( QuickMesh.GlNormalPointerType, QuickMesh.GlNormalStride, IntPtr.Zero );
                 GL.BindBuffer( BufferTarget.ArrayBuffer, mesh.GlColorsBufferId );
-                GL.ColorPointer( 4, ColorPointerType.UnsignedByte, 4, IntPtr.Zero );
+                GL.ColorPointer( 4, QuickMesh.GlColorPointerType, QuickMesh.GlColorStride, IntPtr.Zero );
                 GL.BindBuffer( BufferTarget.ElementArrayBuffer, mesh.GlElementsBufferId );
-                GL.DrawElements( PrimitiveType.Triangles, mesh.Elements.Length, DrawElementsType.UnsignedInt, IntPtr.Zero );
+                GL.DrawElements( QuickMesh.GlPrimitiveType, mesh.Elements.Length, QuickMesh.GlDrawElementsType, IntPtr.Zero );
             }
 
             GL.DisableClientState( ArrayCap.VertexArray );
@@ -459,10 +448,10 @@ namespace WorldModel.Graphics
 
             // Catches errors from the whole frame, not just the swap, because GL errors build up
             // until they are read.
-            var errore = GL.GetError();
-            if ( errore != ErrorCode.NoError )
+            var frameError = GL.GetError();
+            if ( frameError != ErrorCode.NoError )
             {
-                throw new Exception( "Error at Swapbuffers: " + errore );
+                throw new Exception( "Error at Swapbuffers: " + frameError );
             }
         }
 
