@@ -1,4 +1,4 @@
-  using OpenGLTest3;
+using OpenGLTest3;
 using OpenTK;
 using WorldModel.Data;
 using WorldModel.Engine.Common;
@@ -350,7 +350,7 @@ namespace WorldModel.UI.Controls
 		{
 			GraphicsControl.MouseUp += SimulationDisplayPanel_MouseUp;
 			GraphicsControl.MouseDown += SimulationDisplayPanel_MouseDown;
-			GraphicsControl.MouseMove += SimulationDisplayPanel_MouseMove2;
+			GraphicsControl.MouseMove += SimulationDisplayPanel_CameraMouseMove;
 			GraphicsControl.MouseWheel += SimulationDisplayPanel_MouseWheel;
 			GraphicsControl.MouseLeave += SimulationDisplayPanel_MouseLeave;
 			IsCameraControlEnabled = true;
@@ -424,7 +424,7 @@ namespace WorldModel.UI.Controls
 			IsRightMouseDown = false;
 		}
 
-		private void SimulationDisplayPanel_MouseMove2(object sender, MouseEventArgs e)
+		private void SimulationDisplayPanel_CameraMouseMove(object sender, MouseEventArgs e)
 		{
 			if (IsRightMouseDown && IsCameraControlEnabled)
 			{
@@ -446,9 +446,8 @@ namespace WorldModel.UI.Controls
 
 		public void CameraRotateHorizontal(float radians)
 		{
-			float amountToSpin = radians;
 			Vector3d[] points = new[] {new Vector3d(GraphicsControl.CameraPosition.X, GraphicsControl.CameraPosition.Y, GraphicsControl.CameraPosition.Z)};
-			points.RotateAroundYAxis(amountToSpin);
+			points.RotateAroundYAxis(radians);
 			GraphicsControl.CameraPosition = new Vector3(
 				points[0].X,
 				points[0].Y,
@@ -457,26 +456,25 @@ namespace WorldModel.UI.Controls
 
 		public void CameraRotateVertical(float radians)
 		{
-			float amountToTilt = radians;
 			Vector3d[] points = new[] {new Vector3d(GraphicsControl.CameraPosition.X, GraphicsControl.CameraPosition.Y, GraphicsControl.CameraPosition.Z)};
 			// The camera is first spun onto the Y-Z plane so the tilt about X acts as a pure
 			// up/down move, then spun back afterwards.
 			float originalSpin = (float)Math.Atan2(points[0].X, points[0].Z);
 			points.RotateAroundYAxis(originalSpin);
-			points.RotateAroundXAxis(amountToTilt);
+			points.RotateAroundXAxis(radians);
 			// After tilting, the inclination is measured and any amount past plus or minus one
 			// radian (about 57 degrees) is rotated back, so dragging can never flip the camera
 			// over a pole.
-			float amountToSpin = (float) Math.Atan2(points[0].Y, points[0].Z);
-			if (amountToSpin > MaximumInclination)
+			float inclination = (float) Math.Atan2(points[0].Y, points[0].Z);
+			if (inclination > MaximumInclination)
 			{
-				float amountToColive = amountToSpin - MaximumInclination;
-				points.RotateAroundXAxis(amountToColive);
+				float excessInclination = inclination - MaximumInclination;
+				points.RotateAroundXAxis(excessInclination);
 			}
-			if (amountToSpin < MinimumInclination)
+			if (inclination < MinimumInclination)
 			{
-				float amountToColive = amountToSpin - MinimumInclination;
-				points.RotateAroundXAxis(amountToColive);
+				float excessInclination = inclination - MinimumInclination;
+				points.RotateAroundXAxis(excessInclination);
 			}
 			points.RotateAroundYAxis(-originalSpin);
 			GraphicsControl.CameraPosition = new Vector3(
@@ -517,7 +515,7 @@ namespace WorldModel.UI.Controls
 				// Each extra stacked group is turned by 0.13 of a full turn more, so group 1 sits
 				// at about 47 degrees and group 2 at about 94, keeping stacked triangles from
 				// lying on top of each other.
-				result.RotateAroundXAxis(0.13f * stackPosition * 3.1415927f * 2f);
+				result.RotateAroundXAxis(0.13f * stackPosition * MathHelper.Pi * 2f);
 			}
 			result.Scale(triangleHeight * 2 / 3);
 

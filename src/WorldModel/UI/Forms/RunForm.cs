@@ -17,7 +17,7 @@ namespace WorldModel.UI.Forms
     /// </summary>
     public class RunForm : Form
     {
-        Random r = new Random();
+        private Random _random = new Random();
         private SimulationConfiguration _config;
         private Simulation _sim;
         private bool _changingTick;
@@ -104,7 +104,7 @@ namespace WorldModel.UI.Forms
         {
             DisplayPanel.SelectedCellChanged += DisplayPanel_SelectedCellChanged;
             DisplayPanel.MouseOverCellChanged += DisplayPanel_MouseOverCellChanged;
-            DisplayPanel.SelectedCellChanged += DisplayPanel_SelectedCellChanged2;
+            DisplayPanel.SelectedCellChanged += DisplayPanel_SelectedCellChangedAddPopulation;
             DetailsPanel.PopulationShowJourneyRequested += DetailsPanel_PopulationShowJourneyRequested;
         }
 
@@ -160,7 +160,6 @@ namespace WorldModel.UI.Forms
             // Only the timer stops here; the Take turn, Play and Stop buttons keep their playing
             // state until Stop is clicked.
             IsRunning = false;
-            return;
         }
 
         #endregion
@@ -437,11 +436,11 @@ namespace WorldModel.UI.Forms
 
         }
 
-        private void AddRandomPopulationButton_CheckedChanged(object sender, EventArgs e)
+        private void AddPopulationButton_CheckedChanged(object sender, EventArgs e)
         {
         }
 
-        private void DisplayPanel_SelectedCellChanged2(object sender, EventArgs e)
+        private void DisplayPanel_SelectedCellChangedAddPopulation(object sender, EventArgs e)
         {
             // Populations are placed only on cells whose terrain value is exactly 1.
             if (AddPopulationButton.Checked && DisplayPanel.SelectedCell != null && DisplayPanel.SelectedCell.CurrentState.PropertyTerrain == 1f)
@@ -458,7 +457,7 @@ namespace WorldModel.UI.Forms
             }
         }
 
-        private void AddRandomPopulationButton_Click(object sender, EventArgs e)
+        private void AddPopulationButton_Click(object sender, EventArgs e)
         {
             if (IsRunning)
             {
@@ -480,7 +479,7 @@ namespace WorldModel.UI.Forms
             {
                 // Random.Next has an exclusive upper bound, so any index from 0 to Count - 1 can
                 // come up.
-                randomCell = _sim.Cells[r.Next(0, _sim.Cells.Count)];
+                randomCell = _sim.Cells[_random.Next(0, _sim.Cells.Count)];
             }
             while (randomCell.CurrentState.Properties[0] != 1); // properties[0] is the terrain property
             return randomCell;
@@ -535,18 +534,18 @@ namespace WorldModel.UI.Forms
             }
 
             string filePath;
-            using (var openDlg = new SaveFileDialog())
+            using (var saveDlg = new SaveFileDialog())
             {
-                openDlg.Title = "Save world data file as";
-                openDlg.Filter = "World data *.wldx|*.wldx";
-                openDlg.InitialDirectory = DataLoader.UserDataFolder;
+                saveDlg.Title = "Save world data file as";
+                saveDlg.Filter = "World data *.wldx|*.wldx";
+                saveDlg.InitialDirectory = DataLoader.UserDataFolder;
 
-                if (openDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
+                if (saveDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
                 {
                     return;
                 }
 
-                filePath = openDlg.FileName;
+                filePath = saveDlg.FileName;
             }
 
             // Saving is not wrapped in try/catch, so a write failure propagates out of the click
@@ -795,8 +794,8 @@ namespace WorldModel.UI.Forms
             this.AddPopulationButton.Name = "AddPopulationButton";
             this.AddPopulationButton.Size = new System.Drawing.Size(156, 37);
             this.AddPopulationButton.Text = "Click to add populations";
-            this.AddPopulationButton.CheckedChanged += new System.EventHandler(this.AddRandomPopulationButton_CheckedChanged);
-            this.AddPopulationButton.Click += new System.EventHandler(this.AddRandomPopulationButton_Click);
+            this.AddPopulationButton.CheckedChanged += new System.EventHandler(this.AddPopulationButton_CheckedChanged);
+            this.AddPopulationButton.Click += new System.EventHandler(this.AddPopulationButton_Click);
             // 
             // toolStripSeparator9
             // 

@@ -11,24 +11,24 @@ namespace WorldModel.UI.Forms {
     public partial class TestForm : Form {
         public TestForm() {
             InitializeComponent();
-            blah();
+            CollectGarbage();
             // Relative path resolves against the working directory; a missing file throws from the
             // constructor.
-            var xDoc = XDocument.Load(@"MapData\Sample sim 1.simx");
-            blah();
+            var xDoc = XDocument.Load(Program.DefaultSimulationPath);
+            CollectGarbage();
             var simulationConfiguration = new SimulationConfiguration(xDoc);
-            blah();
+            CollectGarbage();
             var simulation = new Simulation(simulationConfiguration);
-            blah();
+            CollectGarbage();
             this.simulationDisplayPanel1.Simulation = simulation;
-            blah();
+            CollectGarbage();
             this.simulationDisplayPanel1.UpdateAllCellsDisplay();
-            blah();
+            CollectGarbage();
             this.simulationDisplayPanel1.UpdateAllPopulationDisplay();
-            blah();
+            CollectGarbage();
         }
 
-        public static void blah() {
+        public static void CollectGarbage() {
             GC.Collect();
             GC.WaitForPendingFinalizers();
             // Second pass frees objects whose finalizers just ran, so readings between steps
