@@ -23,8 +23,7 @@ namespace OpenGLTest3
         }
 
         /// <summary>
-        /// Three Vector3d fields at 12 bytes each come to 36, so 40 only matches with a 4-byte
-        /// colour field, not a four-float one.
+        /// The four-float colour (16 bytes) and two Vector3d fields (12 bytes each) come to 40.
         /// </summary>
         public const byte SizeInBytes = 40;
     }

@@ -171,7 +171,7 @@ namespace WorldModel.Data
 
 			    mapData.CellProperties[5].CellValues[index] = (float) source.AreaData.SunshineFractionData.AverageDataValue;
 
-			    mapData.CellProperties[6].CellValues[index] = (float) source.Lat;
+			    mapData.CellProperties[6].CellValues[index] = source.Lat;
 
 				mapData.Cells.Add(cell);
 		    }
